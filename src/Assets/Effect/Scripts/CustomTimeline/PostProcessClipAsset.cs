@@ -1,0 +1,17 @@
+namespace CustomTimeline
+{
+    using UnityEngine;
+    using UnityEngine.Playables;
+
+    public class PostProcessClipAsset : PlayableAsset
+    {
+        //publicity to serialize
+        public PostProcessClipBehaviour behaviour = null;
+
+        public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
+        {
+            var clonePlayable = ScriptPlayable<PostProcessClipBehaviour>.Create(graph, behaviour, 0);
+            return clonePlayable;
+        }
+    }
+}
