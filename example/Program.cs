@@ -137,7 +137,9 @@ static class Program
         Console.WriteLine($"J9 StartDissolve, StartLightShift at scale x -1: _StartDissolve {bodyMat.IsKeywordEnabled("_StartDissolve")}, _DissolveSpeed {bodyMat.GetFloat(IDs._DissolveSpeed)}, _FakeLightDir {bodyMat.GetVector(IDs._FakeLightDir)}");
         events.StopLightShift();
         events.StopDissolve();
-        Console.WriteLine($"J9 StopLightShift, StopDissolve: _StartDissolve {bodyMat.IsKeywordEnabled("_StartDissolve")}, _FakeLightDir {bodyMat.GetVector(IDs._FakeLightDir)}");
+        Console.Write($"J9 StopLightShift, StopDissolve: _StartDissolve {bodyMat.IsKeywordEnabled("_StartDissolve")}, _FakeLightDir {bodyMat.GetVector(IDs._FakeLightDir)}");
+        events.ResetMat();
+        Console.WriteLine($", ResetMat: {bodyMat.GetVector(IDs._FakeLightDir)}");
         Run(3);
         Console.WriteLine($"J11 timeline at {Time.time:F2} s: {Flash(flash)}");
         globalSettings.enabled = true;
