@@ -95,7 +95,6 @@ namespace UnityEngine
 
     public class AnimationCurve(params Keyframe[] keys)
     {
-
         // Cubic Hermite between the keys around time; a Keyframe(time, value) has flat tangents.
         public float Evaluate(float time)
         {

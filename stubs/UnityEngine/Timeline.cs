@@ -66,18 +66,19 @@ namespace UnityEngine.Playables
             var frame = new FrameData { weight = 1, deltaTime = Time.deltaTime };
             foreach (var clip in track.clips)
             {
+                var behaviour = clip.playable.behaviour;
                 bool inside = time >= clip.start && time < clip.start + clip.duration;
                 if (inside && !clip.playing)
                 {
-                    clip.playable.behaviour.OnBehaviourPlay(clip.playable, frame);
+                    behaviour.OnBehaviourPlay(clip.playable, frame);
                 }
                 if (inside)
                 {
-                    clip.playable.behaviour.ProcessFrame(clip.playable, frame, null);
+                    behaviour.ProcessFrame(clip.playable, frame, null);
                 }
                 else if (clip.playing)
                 {
-                    clip.playable.behaviour.OnBehaviourPause(clip.playable, frame);
+                    behaviour.OnBehaviourPause(clip.playable, frame);
                 }
                 clip.playing = inside;
             }
