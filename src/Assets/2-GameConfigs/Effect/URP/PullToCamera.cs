@@ -21,11 +21,10 @@ public class PullToCamera : MonoBehaviour
     void Update()
     {
         Vector3 cameraPos = _cameraTransform.position;
-        Vector3 prePos = _transform.position;
         Vector3 parentPos = _parentTransform.position;
 
         //parentPos 指向 cameraPos的矢量
-        Vector3 camera2parent = cameraPos - parentPos;
-        _transform.position = parentPos + camera2parent* PullRate;
+        Vector3 parent2camera = cameraPos - parentPos;
+        _transform.position = parentPos + parent2camera* PullRate;
     }
 }
