@@ -11,8 +11,7 @@ namespace CustomTimeline
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {
-            var clonePlayable = ScriptPlayable<BlackWhiteFlashTrackBehaviour>.Create(graph, trackBehaviour, 0);
-            return clonePlayable;
+            return ScriptPlayable<BlackWhiteFlashTrackBehaviour>.Create(graph, trackBehaviour, 0);
         }
     }
 

@@ -10,8 +10,7 @@ namespace CustomTimeline
 
         public override Playable CreatePlayable(PlayableGraph graph, GameObject owner)
         {
-            var clonePlayable = ScriptPlayable<PostProcessClipBehaviour>.Create(graph, behaviour, 0);
-            return clonePlayable;
+            return ScriptPlayable<PostProcessClipBehaviour>.Create(graph, behaviour, 0);
         }
     }
 }

@@ -11,8 +11,7 @@ namespace CustomTimeline
         public override Playable CreateTrackMixer(PlayableGraph graph, GameObject go, int inputCount)
         {
             //ScriptPlayable with N inputs       
-            var mixer = ScriptPlayable<PostProcessClipBehaviour>.Create(graph, inputCount);
-            return mixer;
+            return ScriptPlayable<PostProcessClipBehaviour>.Create(graph, inputCount);
         }
     }
 }
