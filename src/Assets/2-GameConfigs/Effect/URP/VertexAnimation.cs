@@ -13,10 +13,10 @@ public class VertexAnimation : MonoBehaviour
     void Start()
     {
         string shaderName = "Lorvelix/Character/VertexScale";
-        SkinnedMeshRenderer[] skmeru = GetComponentsInChildren<SkinnedMeshRenderer>();
-        if (skmeru.Length > 0)
+        SkinnedMeshRenderer[] skinnedMeshRenderers = GetComponentsInChildren<SkinnedMeshRenderer>();
+        if (skinnedMeshRenderers.Length > 0)
         {
-            foreach (var render in skmeru)
+            foreach (var render in skinnedMeshRenderers)
             {
                 if (render.sharedMaterial.shader.name.Contains(shaderName))
                 {
@@ -27,8 +27,8 @@ public class VertexAnimation : MonoBehaviour
         }
         else
         {
-            MeshRenderer[] meru = GetComponentsInChildren<MeshRenderer>();
-            foreach (var render in meru)
+            MeshRenderer[] meshRenderers = GetComponentsInChildren<MeshRenderer>();
+            foreach (var render in meshRenderers)
             {
                 if (render.sharedMaterial.shader.name.Contains(shaderName))
                 {
