@@ -32,14 +32,14 @@ public class BattleEffectAnimEvents : MonoBehaviour
     {
         meshRenderers = new List<Renderer>();
         sharedMats = new List<Material>();
-        Renderer[] rrs = GetComponentsInChildren<Renderer>(true);
-        for (int i = 0; i < rrs.Length; ++i)
+        Renderer[] renderers = GetComponentsInChildren<Renderer>(true);
+        for (int i = 0; i < renderers.Length; ++i)
         {
-            if (rrs[i] is ParticleSystemRenderer) continue;
-            if (rrs[i].sharedMaterial != null && rrs[i].sharedMaterial.shader.name.IndexOf("Custom/CarToonRender") >= 0)
+            if (renderers[i] is ParticleSystemRenderer) continue;
+            if (renderers[i].sharedMaterial != null && renderers[i].sharedMaterial.shader.name.IndexOf("Custom/CarToonRender") >= 0)
             {
-                sharedMats.Add(rrs[i].sharedMaterial);
-                meshRenderers.Add(rrs[i]);
+                sharedMats.Add(renderers[i].sharedMaterial);
+                meshRenderers.Add(renderers[i]);
             }
         }
     }
@@ -61,12 +61,12 @@ public class BattleEffectAnimEvents : MonoBehaviour
             Material material = meshRenderers[i].material;
             material.EnableKeyword(ShaderIDs._StartDissolve);
 
-            material.SetFloat(BattleEffectAnimEvents.ShaderIDs._DissolveStartTime, Time.time);
-            material.SetFloat(BattleEffectAnimEvents.ShaderIDs._DissolveSpeed, dissolveSpeed);
-            material.SetColor(BattleEffectAnimEvents.ShaderIDs._DissolveColorA, dissolveColorA);
-            material.SetFloat(BattleEffectAnimEvents.ShaderIDs._DissolveFactorA, dissolveFactorA);
-            material.SetColor(BattleEffectAnimEvents.ShaderIDs._DissolveColorB, dissolveColorB);
-            material.SetFloat(BattleEffectAnimEvents.ShaderIDs._DissolveFactorB, dissolveFactorB);
+            material.SetFloat(ShaderIDs._DissolveStartTime, Time.time);
+            material.SetFloat(ShaderIDs._DissolveSpeed, dissolveSpeed);
+            material.SetColor(ShaderIDs._DissolveColorA, dissolveColorA);
+            material.SetFloat(ShaderIDs._DissolveFactorA, dissolveFactorA);
+            material.SetColor(ShaderIDs._DissolveColorB, dissolveColorB);
+            material.SetFloat(ShaderIDs._DissolveFactorB, dissolveFactorB);
         }
     }
 
