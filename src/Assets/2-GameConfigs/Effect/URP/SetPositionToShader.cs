@@ -54,8 +54,8 @@ public class SetPositionToShader : MonoBehaviour
 
             Matrix4x4 flipMat = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(isFlip ? -1 : 1, 1, 1));
 
-            Matrix4x4 res_mat = Matrix4x4.TRS(Vector3.zero, isMesh ? not_particle_parent_rotation : Quaternion.identity, Vector3.one);
-            Matrix4x4 result_mat = Matrix4x4.TRS(isMesh ? my_trans.position : new Vector3(camPosition.x, 0f, 0f), Quaternion.identity, Vector3.one) * flipMat * res_mat * mat_Inverse;
+            Matrix4x4 rotation_mat = Matrix4x4.TRS(Vector3.zero, isMesh ? not_particle_parent_rotation : Quaternion.identity, Vector3.one);
+            Matrix4x4 result_mat = Matrix4x4.TRS(isMesh ? my_trans.position : new Vector3(camPosition.x, 0f, 0f), Quaternion.identity, Vector3.one) * flipMat * rotation_mat * mat_Inverse;
             ps_mat.SetMatrix("_invWorldMat", result_mat);
         }
     }
